@@ -1,5 +1,4 @@
-// Stand-in for the game and BepInEx loading DamageIndicator: the settings service, player 1's camera,
-// a unit of each team and the plug-in, then a player's actions, one a frame.
+// Stand-in for the game and BepInEx: the plug-in's host, driven by a player's actions, one a frame.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -44,10 +43,10 @@ public static class Host
         new GameObject().AddComponent<Main>();
         Frame();
         foreach (SettingsInstance s in Settings.GameplaySettings)
-            Console.WriteLine($"setting {s.m_settingsKey}: {s.settingsType} {s.min}..{s.max}");
+            Console.WriteLine($"setting {s.m_settingsKey} ({s.settingsType}): {s.toolTip}");
     }
 
-    // "Red:120" hits a unit; "Linger Time=20" is the settings menu's call. Returns what it showed.
+    // "Red:120" hits a unit, "Linger Time=20" changes a setting; returns what it showed.
     public static List<DIBehaviour> Act(string action)
     {
         string[] parts = action.Split(':', '=');

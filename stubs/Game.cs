@@ -104,7 +104,6 @@ namespace TFBGames
 
     public class PlayerCamerasManager : MonoBehaviour
     {
-        // There is only player 1 here.
         public MainCam GetMainCam(Player player) => FindObjectOfType<MainCam>();
     }
 }

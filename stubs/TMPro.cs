@@ -1,4 +1,4 @@
-// Stand-in for TextMeshPro: the text component's values, as public fields so a clone copies them; it draws nothing.
+// Stand-in for TextMeshPro: the text's values, as public fields that a clone copies; it draws nothing.
 using UnityEngine;
 
 namespace TMPro

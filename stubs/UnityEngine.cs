@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: the members DamageIndicator and its host call, and a one-call frame loop.
+// Stand-in for the Unity engine: what DamageIndicator and its host call, and a frame loop.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -33,7 +33,7 @@ namespace UnityEngine
 
         public static Vector3 Max(Vector3 a, Vector3 b) => new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z));
 
-        public override string ToString() => FormattableString.Invariant($"({x:F2}, {y:F2}, {z:F2})");
+        public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
     }
 
     // A rotation kept as the direction that it turns +z to; nothing is drawn here.
@@ -138,13 +138,10 @@ namespace UnityEngine
             foreach (Component component in original.components)
             {
                 Component copy = component is Transform ? clone.transform : clone.Add(component.GetType());
-                for (Type t = component.GetType(); t != typeof(Component); t = t.BaseType)
+                foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                 {
-                    foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    {
-                        if (field.IsPublic || field.IsDefined(typeof(SerializeField), false))
-                            field.SetValue(copy, field.GetValue(component));
-                    }
+                    if (field.IsPublic || field.IsDefined(typeof(SerializeField), false))
+                        field.SetValue(copy, field.GetValue(component));
                 }
             }
             clone.transform.position = position;
@@ -171,15 +168,10 @@ namespace UnityEngine
         internal static readonly List<GameObject> scene = new List<GameObject>();
         internal readonly List<Component> components = new List<Component>();
 
-        public GameObject() : this(true)
-        {
-        }
-
-        internal GameObject(bool inScene)
+        public GameObject()
         {
             transform = (Transform)Add(typeof(Transform));
-            if (inScene)
-                scene.Add(this);
+            scene.Add(this);
         }
 
         public Transform transform { get; }
@@ -195,8 +187,7 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component
         {
             T component = (T)Add(typeof(T));
-            if (scene.Contains(this))
-                (component as MonoBehaviour)?.Call("Awake");
+            (component as MonoBehaviour)?.Call("Awake");
             return component;
         }
 
@@ -262,7 +253,8 @@ namespace UnityEngine
         public static AssetBundle LoadFromStream(Stream stream)
         {
             string[] lines = new StreamReader(stream).ReadToEnd().Trim().Split('\n');
-            AssetBundle bundle = new AssetBundle { name = lines[0], prefab = new GameObject(false) };
+            AssetBundle bundle = new AssetBundle { name = lines[0], prefab = new GameObject() };
+            GameObject.scene.Remove(bundle.prefab);
             foreach (string[] words in lines.Skip(1).Select(l => l.Split(' ')))
             {
                 Type type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(words[0])).First(t => t != null);
@@ -275,10 +267,9 @@ namespace UnityEngine
 
         public T LoadAsset<T>(string name) where T : Object => name == this.name ? prefab as T : null;
 
+        // The bundle holds nothing but its prefab.
         public void Unload(bool unloadAllLoadedObjects)
         {
-            if (unloadAllLoadedObjects)
-                Object.Destroy(prefab);
         }
     }
 }
