@@ -10,10 +10,10 @@ using UnityEngine;
 
 namespace DamageIndicator
 {
-    [BepInPlugin("me.example.damageIndicator", "DamageIndicator", "0.0.4")]
+    [BepInPlugin(modGUID, modName, modVersion)]
     public sealed class Main : BaseUnityPlugin
     {
-        public readonly Harmony harmony = new Harmony("me.example.damageIndicator");
+        public readonly Harmony harmony = new Harmony(modGUID);
 
         public const string modGUID = "me.example.damageIndicator";
         public const string modName = "DamageIndicator";
