@@ -14,11 +14,11 @@ namespace DamageIndicator
 
             // The unit data is a non-public field, so it is read by reflection; a missing field
             // yields null and skips.
-            DataHandler unit = typeof(HealthHandler).GetField("data", BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(__instance) as DataHandler;
-            if (!unit || unit.Dead)
+            DataHandler data = typeof(HealthHandler).GetField("data", BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(__instance) as DataHandler;
+            if (!data || data.Dead)
                 return;
 
-            Transform head = unit.head;
+            Transform head = data.head;
             if (!Main.damageIndicator || !head)
                 return;
 
@@ -36,7 +36,7 @@ namespace DamageIndicator
                 return;
 
             // Cooldown for reducing indicator count
-            DITracker tracker = unit.unit.gameObject.FetchComponent<DITracker>();
+            DITracker tracker = data.unit.gameObject.FetchComponent<DITracker>();
             // Inside the 0.1 s window only a larger hit shows; with LimitRate off, only hits in
             // the same Time.time are filtered.
             if (tracker.lastTime + (Main.LimitRate ? 0.1f : 0f) >= Time.time && dmg <= tracker.lastAmount)
@@ -46,7 +46,7 @@ namespace DamageIndicator
 
             // Wake up da indicator
             DIBehaviour di = UnityEngine.Object.Instantiate(Main.damageIndicator, head.position, Quaternion.identity).GetComponent<DIBehaviour>();
-            di.Init(dmg, damage, unit.team);
+            di.Init(dmg, damage, data.team);
         }
     }
 }
